@@ -66,6 +66,8 @@ namespace AppServer
 
         static string Tabla(string p) => "\"" + p.Replace("\"", "\"\"") + "\"";
 
+        static SqliteCommand Todo(string p) => Comando("SELECT * FROM " + Tabla(p), new object[0]);
+
         // Rows whose first column passes the filter (every row when none), Count at most (all when -1).
         static string Paquete(SqliteCommand cmd, int count, out int recs, Func<object, bool> filtro = null)
         {
@@ -80,7 +82,7 @@ namespace AppServer
         }
 
         static string Paquete(string p, Func<object, bool> filtro) =>
-            Paquete(Comando("SELECT * FROM " + Tabla(p), new object[0]), -1, out _, filtro);
+            Paquete(Todo(p), -1, out _, filtro);
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
@@ -131,14 +133,14 @@ namespace AppServer
         {
             Sesion();
             lock (Db)
-                using (var r = Comando("SELECT * FROM " + Tabla(ProviderName), new object[0]).ExecuteReader())
+                using (var r = Todo(ProviderName).ExecuteReader())
                     return string.Join("\n", Enumerable.Range(0, r.FieldCount).Select(r.GetName));
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Sesion();
-            var cmd = CommandText == "" ? Comando("SELECT * FROM " + Tabla(ProviderName), new object[0]) : Comando(CommandText, Params);
+            var cmd = CommandText == "" ? Todo(ProviderName) : Comando(CommandText, Params);
             return Paquete(cmd, Count, out RecsOut);
         }
 
