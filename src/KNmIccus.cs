@@ -284,7 +284,8 @@ namespace KNmIccusBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Each call replaces the channel without closing the previous one.
+            // The previous channel, if any, is released before it is replaced.
+            Dispose();
             com = new ServiceWrapper<KNmIccusBD.ServiceReference.IKNmIccusWCF>(valueA, valueB).Channel;
         }
 
