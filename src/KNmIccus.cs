@@ -15,7 +15,7 @@ namespace KNmIccusBD
     public class KNmIccus : IKNmIccus, Midas.IAppServer, IDisposable
     {
 
-        // Mensaje a mostrar cuando se bota la conexi n o se bota el canal de comunicaci n.
+        // Mensaje a mostrar cuando se bota la conexión o se bota el canal de comunicación.
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         //Creo una variable de canal Com
@@ -35,7 +35,7 @@ namespace KNmIccusBD
         private string g_valueA;
         private string g_valueB;
 
-        // Este m todo se encarga de reconectarse al servidor, en caso de p rdida de conexi n.
+        // Este método se encarga de reconectarse al servidor, en caso de pérdida de conexión.
         private void InicializaServer()
         {
             // Builds a new channel with the last values given, replacing the one that dropped; the
@@ -277,7 +277,7 @@ namespace KNmIccusBD
         {
         }
 
-        //Esta funci n inica la llamada del Appserver 
+        //Esta función inicia la llamada del Appserver 
 
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -292,7 +292,7 @@ namespace KNmIccusBD
         private void OnChannelFaulted(object sender, System.EventArgs e)
         {
         }
-        //Libera el canal de comunicaci n con el AppServer
+        //Libera el canal de comunicación con el AppServer
         public void Dispose()
         {
             // A faulted channel cannot be closed cleanly, so it is aborted; Close on a faulted
@@ -338,7 +338,7 @@ namespace KNmIccusBD
                 p_txtError = ex.Message;
                 return 0;
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException exe)
             {
                 p_data_out = new int();
@@ -387,7 +387,7 @@ namespace KNmIccusBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException ex)
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
@@ -415,7 +415,7 @@ namespace KNmIccusBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException ex)
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
@@ -438,7 +438,7 @@ namespace KNmIccusBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException ex)
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
@@ -470,7 +470,7 @@ namespace KNmIccusBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException ex)
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
@@ -502,7 +502,7 @@ namespace KNmIccusBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException ex)
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
@@ -528,7 +528,7 @@ namespace KNmIccusBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException ex)
             {
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
@@ -573,7 +573,7 @@ namespace KNmIccusBD
 
                 return result;
             }
-            //esta excepci n solo se genera cuando pasa el doble del tiempo de espera al llamar a un m etodo de negocio, es porque el server se cay
+            //esta excepción solo se genera cuando pasa el doble del tiempo de espera al llamar a un método de negocio, es porque el server se cayó
             catch (TimeoutException)
             {
                 InicializaServer();
