@@ -456,11 +456,11 @@ namespace KNmIccusBD
         {
             try
             {
-                object[] v_data_in2 = (object[])pArrPrograma;
+                object[] v_data_in = (object[])pArrPrograma;
 
-                com.BuscarPathProgramaArreglo(v_data_in2, pStParams, pStTipUsua, pStCodUsua, out var v_data_out2);
+                com.BuscarPathProgramaArreglo(v_data_in, pStParams, pStTipUsua, pStCodUsua, out var v_data_out);
 
-                pDataOUT = v_data_out2;
+                pDataOUT = v_data_out;
             }
             catch (FaultException ex)
             {
