@@ -490,9 +490,7 @@ namespace KNmIccusBD
             {
                 object[] v_data_in = (object[])pDataIN;
 
-                int v_EjecutarSQL = com.GenerarRMT(v_data_in);
-
-                return v_EjecutarSQL;
+                return com.GenerarRMT(v_data_in);
             }
             catch (FaultException ex)
             {
