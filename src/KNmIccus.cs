@@ -32,15 +32,15 @@ namespace KNmIccusBD
         /// Set_Appserver arguments kept so a reconnect rebuilds the channel with the same two
         /// values.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         // Este método se encarga de reconectarse al servidor, en caso de pérdida de conexión.
         private void InicializaServer()
         {
             // Builds a new channel with the last values given, replacing the one that dropped; the
             // session on the old channel is gone, so login must follow.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // A login result of 1 means failure and is raised to the caller. Connection errors
             // inside ProgramLogin return 0, so a login that failed that way passes here and the
@@ -281,8 +281,8 @@ namespace KNmIccusBD
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             // The previous channel, if any, is released before it is replaced.
             Dispose();
